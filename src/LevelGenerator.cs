@@ -99,6 +99,7 @@ public class LevelGenerator : MonoBehaviour
 
     private void SetLevel(int levelNum)
     {
+        level = levelNum;
         levelDefinition = levelSet[levelNum - 1];
     }
 

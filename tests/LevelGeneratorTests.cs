@@ -33,6 +33,20 @@ public class LevelGeneratorTests
     }
 
     [Fact]
+    public void ResetLevel_LoadsLevelOneAndTheNextMapIsLevelTwo()
+    {
+        Scene scene = new Scene();
+        scene.Play();
+        scene.levelGenerator.CreateNewMap();
+
+        scene.levelGenerator.ResetLevel();
+        Map.AssertMapOf(scene, scene.levelSet[0]);
+
+        scene.levelGenerator.CreateNewMap();
+        Map.AssertMapOf(scene, scene.levelSet[1]);
+    }
+
+    [Fact]
     public void ClearTileMaps_LeavesNoTilesWallsEnemiesOrChests()
     {
         Scene scene = new Scene();
