@@ -37,27 +37,24 @@ public class MapGenerationTests
         MapGenerationTileInfo maps = scene.mapTilesAndTileMaps;
         TileSetDefinition.TileMapping tiles = level.tileSetDefinition.tileMapper;
         HashSet<Vector3> wallObjects = Map.Children(maps.wallTileMap.transform).Select(t => t.position).ToHashSet();
-        int floors = 0;
-        for (int x = 0; x < info.levelWidth; x++)
+        foreach (Vector3Int cell in Map.Cells(scene))
         {
-            for (int y = 0; y < info.levelHeight; y++)
+            int x = cell.x, y = cell.y;
+            TileBase ground = maps.groundTileMap.GetTile(cell);
+            if (ground != null)
             {
-                TileBase ground = maps.groundTileMap.GetTile(new Vector3Int(x, y, 0));
-                if (ground != null)
-                {
-                    Assert.Contains(ground as Tile, tiles.floors);
-                    Assert.False(x == 0 || y == 0 || x == info.levelWidth - 1 || y == info.levelHeight - 1, "floor on the outer ring");
-                    floors++;
-                    continue;
-                }
-                bool byFloor = false;
-                for (int nx = x - 1; nx <= x + 1; nx++)
-                    for (int ny = y - 1; ny <= y + 1; ny++)
-                        byFloor |= maps.groundTileMap.GetTile(new Vector3Int(nx, ny, 0)) != null;
-                Assert.Same(byFloor ? tiles.basicRandomWall : tiles.basicWall, maps.wallTileMap.GetTile(new Vector3Int(x, y, 0)));
-                Assert.Equal(byFloor, wallObjects.Contains(new Vector3(x + 0.5f, y + 0.5f, 0)));
+                Assert.Contains(ground as Tile, tiles.floors);
+                Assert.False(x == 0 || y == 0 || x == info.levelWidth - 1 || y == info.levelHeight - 1, "floor on the outer ring");
+                continue;
             }
+            bool byFloor = false;
+            for (int nx = x - 1; nx <= x + 1; nx++)
+                for (int ny = y - 1; ny <= y + 1; ny++)
+                    byFloor |= maps.groundTileMap.GetTile(new Vector3Int(nx, ny, 0)) != null;
+            Assert.Same(byFloor ? tiles.basicRandomWall : tiles.basicWall, maps.wallTileMap.GetTile(cell));
+            Assert.Equal(byFloor, wallObjects.Contains(new Vector3(x + 0.5f, y + 0.5f, 0)));
         }
+        int floors = Map.GroundCells(scene);
         Assert.True(floors >= level.numFloorsToPlace - 4, floors + " floors");
 
         Vector3 start = info.levelStart.transform.position;
