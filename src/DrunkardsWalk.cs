@@ -359,7 +359,7 @@ public class DrunkardsWalk
                             tilesAndTileMaps.wallTileMap.SetTile(pos, levelDef.tileSetDefinition.tileMapper.basicRandomWall);
 
                             //Render shadow if empty tile below wall.
-                            if (grid[x, y - 1] != LevelTile.wall)
+                            if (y > 0 && grid[x, y - 1] != LevelTile.wall && tilesAndTileMaps.detailTileMap != null)
                             {
                                 tilesAndTileMaps.detailTileMap.SetTile(new Vector3Int(x, y - 1, 0),
                                     levelDef.tileSetDefinition.tileMapper.wallShadows[0]);

@@ -110,5 +110,7 @@ public class LevelGenerator : MonoBehaviour
         Debug.LogWarning("Loaded: " + levelDefinition.name);
 
         drunkardsWalk.StartMapGeneration(mapTilesAndTileMaps, miscMapInformation, levelDefinition);
+
+        miscMapInformation.aStarPath.Scan();
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -39,8 +41,13 @@ public class LevelGeneratorTests
         scene.Play();
         scene.levelGenerator.CreateNewMap();
 
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
         scene.levelGenerator.ResetLevel();
+        Console.SetOut(console);
         Map.AssertMapOf(scene, scene.levelSet[0]);
+        Assert.Contains("A* stand-in: graphs scanned", output.ToString());
 
         scene.levelGenerator.CreateNewMap();
         Map.AssertMapOf(scene, scene.levelSet[1]);

@@ -117,6 +117,28 @@ public class MapGenerationTests
         Assert.Equal(0, scene.miscMapInformation.enemyParent.transform.childCount);
         Assert.Equal(0, scene.miscMapInformation.chestParent.transform.childCount);
     }
+
+    [Fact]
+    public void NoDetailTileMap_PaintsTheLevelWithoutDetailsOrShadows()
+    {
+        Scene scene = SmallScene();
+        scene.mapTilesAndTileMaps.detailTileMap = null;
+        Generate(scene, scene.levelSet[1]);
+
+        Assert.True(Map.GroundCells(scene) > 0);
+    }
+
+    [Fact]
+    public void BorderOfOne_WallsInTheFloorsOnRowOne()
+    {
+        Scene scene = SmallScene();
+        scene.miscMapInformation.mapBorderSize = 1;
+        scene.levelSet[0].percentToFill = 1f;
+        scene.drunkardsWalk.iterationSteps = 5000;
+        Generate(scene, scene.levelSet[0]);
+
+        Assert.Contains(Map.Cells(scene), cell => cell.y == 1 && scene.mapTilesAndTileMaps.groundTileMap.GetTile(cell) != null);
+    }
 }
 
 internal static class Map
