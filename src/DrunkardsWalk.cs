@@ -30,7 +30,6 @@ public class DrunkardsWalk
     private LevelDefinition levelDef;
     private Vector3 playerStartPoint;
 
-#nullable enable
     public void StartMapGeneration(MapGenerationTileInfo mapTilesAndTileMaps, MiscMapInformation miscMapInformation, LevelDefinition levelDefinition)
     {
         enemyDictionary = new Dictionary<string, float>();
@@ -43,7 +42,6 @@ public class DrunkardsWalk
 
         GenerateMapDrunkinly();
     }
-#nullable disable
 
     void GenerateMapDrunkinly()
     {
