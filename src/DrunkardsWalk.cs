@@ -154,8 +154,8 @@ public class DrunkardsWalk
             switch (levelDef.floorPlacementCounterType)
             {
                 case LevelDefinition.FloorPlacementCounterType.BY_PERCENT:
-                    float requiredFloorCount = (float)floorTileCount / (float)grid.Length;
-                    if (requiredFloorCount > levelDef.percentToFill)
+                    float percentFilled = (float)floorTileCount / grid.Length;
+                    if (percentFilled > levelDef.percentToFill)
                         foundFloorCount = true;
                     break;
                 case LevelDefinition.FloorPlacementCounterType.BY_FLOORCOUNT:
