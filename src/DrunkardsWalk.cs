@@ -351,9 +351,8 @@ public class DrunkardsWalk
                         if (!ValidPlacement(pos, 1, LevelTile.wall))
                         {
                             // When a wall gets placed by a non wall tile
-                            GameObject tempWall = tilesAndTileMaps.basicWallPrefab;
                             Vector3 spawnPoint = new Vector3(x + 0.5f, y + 0.5f, 0);
-                            PlaceWall(tempWall, spawnPoint);
+                            PlaceWall(tilesAndTileMaps.basicWallPrefab, spawnPoint);
                             tilesAndTileMaps.wallTileMap.SetTile(pos, levelDef.tileSetDefinition.tileMapper.basicRandomWall);
 
                             //Render shadow if empty tile below wall.
